@@ -372,8 +372,8 @@ writer.Write("UPDATE ");
 writer.Write(this.SourceTable.Name);
 writer.WriteLine(" SET");
 
-// This starts at 1, so the table's first column never appears in the SET list whatever its name.
-int columnIndex4 = 1;
+// Every column but the key is set; the key is left out by name and only matched in the WHERE clause.
+int columnIndex4 = 0;
 for (; (columnIndex4 < this.SourceTable.Columns.Count); columnIndex4 = (columnIndex4 + 1))
 {
 if (((((this.SourceTable.Columns[columnIndex4].Name != this.SourceTable.PrimaryKey.MemberColumns[0].Name) 
