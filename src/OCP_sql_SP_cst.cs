@@ -185,6 +185,7 @@ if ((this.ISReturn == true))
 this.Response.Write("   " + this.GetSqlParameterStatement(this.SourceTable.PrimaryKey.MemberColumns[0], true) + ",\r\n");
 }
 
+int lastInsertParameter = this.LastWrittenColumn(true, "bcd", "bmd", "bmperson");
 int columnIndex0 = 0;
 for (; (columnIndex0 < this.SourceTable.Columns.Count); columnIndex0 = (columnIndex0 + 1))
 {
@@ -196,10 +197,9 @@ if (((((this.SourceTable.Columns[columnIndex0].Name != this.SourceTable.PrimaryK
 & (this.SourceTable.Columns[columnIndex0].Name.ToLower() != "bmd")) 
 & (this.SourceTable.Columns[columnIndex0].Name.ToLower() != "bmperson")))
 {
-// A comma follows unless this is the table's last column. The decision looks at the column's
-// position in the table, not at the last parameter actually written.
+// A comma follows every parameter but the last one written.
 this.Response.Write("   " + this.GetSqlParameterStatement(this.SourceTable.Columns[columnIndex0], false));
-if ((columnIndex0 < (this.SourceTable.Columns.Count - 1)))
+if ((columnIndex0 < lastInsertParameter))
 {
 this.Response.Write(",");
 }
@@ -224,6 +224,9 @@ writer.Write("INSERT INTO ");
 writer.Write(this.SourceTable.Name);
 writer.WriteLine(" (");
 
+// The INSERT column and VALUES lists write the same columns, so both end at this one.
+int lastInsertColumn = this.LastWrittenColumn(!((this.SourceTable.PrimaryKey.MemberColumns[0].DataType == DbType.AnsiString) 
+& (this.SourceTable.PrimaryKey.MemberColumns[0].Size == 36)));
 int columnIndex1 = 0;
 for (; (columnIndex1 < this.SourceTable.Columns.Count); columnIndex1 = (columnIndex1 + 1))
 {
@@ -231,7 +234,7 @@ if ((this.SourceTable.Columns[columnIndex1].Name != this.SourceTable.PrimaryKey.
 {
 writer.Write("    ");
 writer.Write(this.SourceTable.Columns[columnIndex1].Name);
-if ((columnIndex1 < (this.SourceTable.Columns.Count - 1)))
+if ((columnIndex1 < lastInsertColumn))
 {
 writer.Write(",");
 }
@@ -244,7 +247,7 @@ if (((this.SourceTable.PrimaryKey.MemberColumns[0].DataType == DbType.AnsiString
 {
 writer.Write("    ");
 writer.Write(this.SourceTable.Columns[columnIndex1].Name);
-if ((columnIndex1 < (this.SourceTable.Columns.Count - 1)))
+if ((columnIndex1 < lastInsertColumn))
 {
 writer.Write(",");
 }
@@ -265,7 +268,7 @@ if ((((this.SourceTable.Columns[columnIndex2].Name.ToLower() != "bcd")
 & (this.SourceTable.Columns[columnIndex2].Name.ToLower() != "bmperson")))
 {
 this.Response.Write("    @" + this.SourceTable.Columns[columnIndex2].Name.Trim().ToLower());
-if ((columnIndex2 < (this.SourceTable.Columns.Count - 1)))
+if ((columnIndex2 < lastInsertColumn))
 {
 this.Response.Write(",");
 }
@@ -276,7 +279,7 @@ if (((this.SourceTable.Columns[columnIndex2].Name.ToLower() == "bcd")
 | (this.SourceTable.Columns[columnIndex2].Name.ToLower() == "bmd")))
 {
 this.Response.Write("    getdate()");
-if ((columnIndex2 < (this.SourceTable.Columns.Count - 1)))
+if ((columnIndex2 < lastInsertColumn))
 {
 this.Response.Write(",");
 }
@@ -287,7 +290,7 @@ this.Response.Write("\r\n");
 if ((this.SourceTable.Columns[columnIndex2].Name.ToLower() == "bmperson"))
 {
 this.Response.Write("    @bcperson");
-if ((columnIndex2 < (this.SourceTable.Columns.Count - 1)))
+if ((columnIndex2 < lastInsertColumn))
 {
 this.Response.Write(",");
 }
@@ -300,7 +303,7 @@ if (((this.SourceTable.PrimaryKey.MemberColumns[0].DataType == DbType.AnsiString
 & (this.SourceTable.PrimaryKey.MemberColumns[0].Size == 36)))
 {
 this.Response.Write("    @p_" + this.SourceTable.PrimaryKey.MemberColumns[0].Name);
-if ((columnIndex2 < (this.SourceTable.Columns.Count - 1)))
+if ((columnIndex2 < lastInsertColumn))
 {
 this.Response.Write(",");
 }
@@ -345,6 +348,7 @@ writer.Write(this.SourceTable.Name);
 writer.WriteLine("_Update]");
 writer.WriteLine("(");
 
+int lastUpdateParameter = this.LastWrittenColumn(false, "bcd", "bmd", "bcperson");
 int columnIndex3 = 0;
 for (; (columnIndex3 < this.SourceTable.Columns.Count); columnIndex3 = (columnIndex3 + 1))
 {
@@ -355,7 +359,7 @@ if ((((this.SourceTable.Columns[columnIndex3].Name.ToLower() != "bcd")
 & (this.SourceTable.Columns[columnIndex3].Name.ToLower() != "bcperson")))
 {
 this.Response.Write("   " + this.GetSqlParameterStatement(this.SourceTable.Columns[columnIndex3], false));
-if ((columnIndex3 < (this.SourceTable.Columns.Count - 1)))
+if ((columnIndex3 < lastUpdateParameter))
 {
 this.Response.Write(",");
 }
@@ -373,6 +377,7 @@ writer.Write(this.SourceTable.Name);
 writer.WriteLine(" SET");
 
 // Every column but the key is set; the key is left out by name and only matched in the WHERE clause.
+int lastSetColumn = this.LastWrittenColumn(true, "bcd", "bcperson");
 int columnIndex4 = 0;
 for (; (columnIndex4 < this.SourceTable.Columns.Count); columnIndex4 = (columnIndex4 + 1))
 {
@@ -382,7 +387,7 @@ if (((((this.SourceTable.Columns[columnIndex4].Name != this.SourceTable.PrimaryK
 & (this.SourceTable.Columns[columnIndex4].Name.ToLower() != "bcperson")))
 {
 this.Response.Write("    " + this.SourceTable.Columns[columnIndex4].Name + "=@" + this.SourceTable.Columns[columnIndex4].Name);
-if ((columnIndex4 < (this.SourceTable.Columns.Count - 1)))
+if ((columnIndex4 < lastSetColumn))
 {
 this.Response.Write(",");
 }
@@ -392,7 +397,7 @@ this.Response.Write("\r\n");
 if ((this.SourceTable.Columns[columnIndex4].Name.ToLower() == "bmd"))
 {
 this.Response.Write("    " + this.SourceTable.Columns[columnIndex4].Name + "=getdate()");
-if ((columnIndex4 < (this.SourceTable.Columns.Count - 1)))
+if ((columnIndex4 < lastSetColumn))
 {
 this.Response.Write(",");
 }
@@ -443,6 +448,8 @@ writer.WriteLine("    DECLARE @TId int ");
 }
 writer.WriteLine("    declare @recordcount int ");
 writer.WriteLine("    declare @sql nvarchar(2000)");
+writer.WriteLine("    declare @error int ");
+writer.WriteLine("    Set @error=0 ");
 writer.WriteLine("    Set @PointerPrev=1 ");
 writer.WriteLine("    begin transaction ");
 // Keys are split on commas. Each pass takes the text between @PointerPrev and the next comma, so
@@ -497,6 +504,7 @@ writer.Write(this.SourceTable.PrimaryKey.MemberColumns[0].Name);
 writer.WriteLine("=@TId'");
 }
 writer.WriteLine("\t\t\texec sp_executesql @sql, N'@TId varchar(50)', @TId");
+writer.WriteLine("\t\t\tif (@@error <> 0) set @error=1");
 writer.WriteLine("            end");
 writer.WriteLine("\t    else");
 writer.WriteLine("                set @ErrorMessageStr='?????????????????????????????????????????????' ");
@@ -547,16 +555,17 @@ writer.Write(this.SourceTable.PrimaryKey.MemberColumns[0].Name);
 writer.WriteLine("=@TId'");
 }
 writer.WriteLine("\t        exec sp_executesql @sql, N'@TId varchar(50)', @TId");
+writer.WriteLine("\t        if (@@error <> 0) set @error=1");
 writer.WriteLine("            end");
 writer.WriteLine("\t    else");
 writer.WriteLine("                set @ErrorMessageStr='?????????????????????????????????????????????' ");
 writer.WriteLine("   ");
-// This is checked once, after all deletes have run. @@error reflects only the statement just
-// before it.
-writer.WriteLine("IF (@@error <> 0)");
+// @error records a failure of any delete, so one failed key rolls back the whole list.
+writer.WriteLine("IF (@error <> 0)");
 writer.WriteLine("   begin   ");
 writer.WriteLine("    set @ErrorMessageStr='????????????!' ");
 writer.WriteLine("    ROLLBACK TRANSACTION ");
+writer.WriteLine("    Return ");
 writer.WriteLine("   end");
 writer.WriteLine();
 writer.WriteLine("COMMIT TRANSACTION");
@@ -564,6 +573,21 @@ writer.WriteLine("Return ");
 writer.WriteLine("end      ");
 writer.WriteLine("GO");
 writer.WriteLine();
+        }
+
+        /// <summary>
+        /// The index of the last column that a list writes, so that no comma follows it. The key is
+        /// left out when skipKey is set, and so is any column whose lower-cased name is skipped.
+        /// </summary>
+        private int LastWrittenColumn(bool skipKey, params string[] skippedNames) {
+            int lastIndex = -1;
+            for (int columnIndex = 0; columnIndex < this.SourceTable.Columns.Count; columnIndex++) {
+                string name = this.SourceTable.Columns[columnIndex].Name;
+                if (!(skipKey && name == this.SourceTable.PrimaryKey.MemberColumns[0].Name) && Array.IndexOf(skippedNames, name.ToLower()) < 0) {
+                    lastIndex = columnIndex;
+                }
+            }
+            return lastIndex;
         }
     }
 }

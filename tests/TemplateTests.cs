@@ -60,6 +60,11 @@ namespace Tests {
             Assert.Equal(new[] { "@Title varchar(50)", "@Qty int", "@bcperson varchar(20)" }, Lines(insert, "(\n", "\n)\n"));
             Assert.Equal(new[] { "Title", "Qty", "bcperson", "bcd", "bmperson", "bmd" }, Lines(insert, "INSERT INTO Orders (\n", "\n) VALUES"));
             Assert.Equal(new[] { "@title", "@qty", "@bcperson", "getdate()", "@bcperson", "getdate()" }, Lines(insert, ") VALUES (\n", "\n)\n"));
+
+            ColumnSchema[] columns = { new ColumnSchema("Title", DbType.AnsiString, 50), new ColumnSchema("bcd", DbType.DateTime, 8), IntKey };
+            string notes = Procedure(Render(new TableSchema("Notes", columns, new PrimaryKeySchema(new[] { IntKey })), false), "Notes_Insert");
+            Assert.Contains("(\n   @Title varchar(50)\n)\n", notes);
+            Assert.Contains("INSERT INTO Notes (\n    Title,\n    bcd\n) VALUES (\n    @title,\n    getdate()\n)\n", notes);
         }
 
         [Fact]
@@ -88,6 +93,11 @@ namespace Tests {
             ColumnSchema[] columns = { new ColumnSchema("Label", DbType.AnsiString, 20), code, new ColumnSchema("Price", DbType.Decimal, 9) };
             string items = Procedure(Render(new TableSchema("Items", columns, new PrimaryKeySchema(new[] { code })), false), "Items_Update");
             Assert.Equal(new[] { "Label=@Label", "Price=@Price" }, Lines(items, " SET\n", "\nWHERE"));
+
+            ColumnSchema[] stamped = { IntKey, new ColumnSchema("Title", DbType.AnsiString, 50), new ColumnSchema("bcperson", DbType.AnsiString, 20), new ColumnSchema("bcd", DbType.DateTime, 8) };
+            string orders = Procedure(Render(new TableSchema("Orders", stamped, new PrimaryKeySchema(new[] { IntKey })), false), "Orders_Update");
+            Assert.Contains("(\n   @Id int,\n   @Title varchar(50)\n)\n", orders);
+            Assert.Contains(" SET\n    Title=@Title\nWHERE", orders);
         }
 
         [Fact]
@@ -96,6 +106,12 @@ namespace Tests {
             Assert.Contains("@Idstr varchar(2000)", delete);
             Assert.Contains("DECLARE @TId int", delete);
             Assert.Contains("set @sql='delete from Orders where Id=@TId'", delete);
+            string[] lines = delete.Split('\n').Select(line => line.Trim()).ToArray();
+            int[] deletes = Enumerable.Range(0, lines.Length).Where(index => lines[index].StartsWith("exec sp_executesql")).ToArray();
+            Assert.Equal(2, deletes.Length);
+            Assert.All(deletes, index => Assert.Equal("if (@@error <> 0) set @error=1", lines[index + 1]));
+            Assert.Contains("Set @error=0", delete);
+            Assert.Contains("IF (@error <> 0)", delete);
 
             foreach (DbType type in new[] { DbType.String, DbType.AnsiString }) {
                 string text = Procedure(Render(Orders(new ColumnSchema("Id", type, 50)), false), "Orders_Delete");
